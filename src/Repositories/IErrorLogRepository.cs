@@ -1,0 +1,5 @@
+namespace Sellerix.ErrorDashboard.DAL.Repository.Base;
+
+public interface IErrorLogRepository
+{
+}
