@@ -53,12 +53,13 @@ public class ErrorLogRepositoryTests
     [Fact]
     public async Task CreateOrUpdateChangesGivenFieldsAndAddsUnknownIds()
     {
+        var newId = Guid.NewGuid();
         using (var context = NewContext())
         {
             var repository = new ErrorLogRepository(context);
             await repository.CreateOrUpdateAsync(diskFullId, message: "disk full again", status: 9);
             repository.CreateOrUpdate(diskFullId, errorCode: 11);
-            await repository.CreateOrUpdateAsync(Guid.NewGuid(), 4, 40, "async new", Time, 0, "app", "i-4");
+            await repository.CreateOrUpdateAsync(newId, 4, 40, "async new", Time, 0, "app", "i-4");
             repository.CreateOrUpdate(Guid.NewGuid(), message: "sync new");
             context.SaveChanges();
         }
@@ -66,6 +67,7 @@ public class ErrorLogRepositoryTests
         var repositoryAfter = NewRepository();
         Assert.Equivalent(new ErrorLog(1, 11, "disk full again", Time, 9, "app", "i-1") { Id = diskFullId },
             repositoryAfter.Query(diskFullId).Single());
+        Assert.Equal("async new", repositoryAfter.Query(newId).Single().Message);
         Assert.Equal(["async new", "crash", "disk full again", "disk slow", "sync new"], Messages(repositoryAfter));
     }
 

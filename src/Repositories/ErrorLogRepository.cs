@@ -26,10 +26,9 @@ public class ErrorLogRepository : BaseRepository<ErrorLog, Guid>, IErrorLogRepos
     }
 
     /// <summary>
-    /// The id argument is not passed to the new entry, so the key it receives comes from ErrorLog
-    /// or the context, not from the caller.
+    /// The new entry takes the requested id as its key.
     /// </summary>
-    protected override ErrorLog CreateDefault(Guid id) => Add(new ErrorLog());
+    protected override ErrorLog CreateDefault(Guid id) => Add(new ErrorLog { Id = id });
 
     [Obsolete("Please use 'CreateOrUpdateAsync'")]
     public ErrorLog CreateOrUpdate(Guid id, byte? operationCode = null, short? errorCode = null,
